@@ -256,7 +256,8 @@ namespace Drabera.Fiskalizacija
             CertifikateLocation = filename;
             CertificateStoredInConsole = false;
 
-            IsCertificateIstalled =true;
+            // A failed load sets the status to unavailable and the "not installed" location again.
+            IsCertificateIstalled = Certificate != null;
 
             return _IsCertificateIstalled;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Timers;
 using Valvitor.FiskalizacijaDEV.PopratneFunkcije;
 namespace Drabera.Fiskalizacija
@@ -12,6 +13,7 @@ namespace Drabera.Fiskalizacija
         #endregion
         #region Fields
         string _Vrijeme = string.Empty, _RezultatString = string.Empty;
+        Bitmap _PoreznaStatusImage = null;
         #endregion
         #region Propertis
       
@@ -35,6 +37,16 @@ namespace Drabera.Fiskalizacija
                 _RezultatString = value;
                 NotifyPropertyChanged("RezultatString");
                 NotifyPropertyChanged("LastUpdateStatus");
+            }
+        }
+
+        public Bitmap PoreznaStatusImage
+        {
+            get { return _PoreznaStatusImage; }
+            set
+            {
+                _PoreznaStatusImage = value;
+                NotifyPropertyChanged("PoreznaStatusImage");
             }
         }
 
