@@ -36,9 +36,12 @@ namespace Valvitor.FiskalizacijaDEV
 
         public XmlDocument PosaljiEcho(string poruka)
         {
-            XmlDocument zahtjev = new XmlDocument();
-            zahtjev.AppendChild(zahtjev.CreateElement("tns", "EchoRequest", Shema.Namespace)).InnerText = poruka;
-            return PosaljiZahtjev(zahtjev);
+            return PosaljiZahtjev(() =>
+            {
+                XmlDocument zahtjev = new XmlDocument();
+                zahtjev.AppendChild(zahtjev.CreateElement("tns", "EchoRequest", Shema.Namespace)).InnerText = poruka;
+                return zahtjev;
+            });
         }
 
         /// <summary>
@@ -46,9 +49,7 @@ namespace Valvitor.FiskalizacijaDEV
         /// </summary>
         public XmlDocument PosaljiPoslovniProstor(PoslovniProstorType poslovniProstor, X509Certificate2 certifikat)
         {
-            OdgovorGreska = null;
-            OdgovorGreskaStatus = null;
-            try
+            return PosaljiZahtjev(() =>
             {
                 PoslovniProstorZahtjev zahtjev = new PoslovniProstorZahtjev
                 {
@@ -70,23 +71,20 @@ namespace Valvitor.FiskalizacijaDEV
                 }
 
                 Potpisivanje.PotpisiXmlDokument(dokument, certifikat);
-                return PosaljiZahtjev(dokument);
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+                return dokument;
+            });
         }
 
         /// <summary>
-        /// Stavlja zahtjev u SOAP omotnicu, šalje ga na CisUrl i vraća odgovor
+        /// Sastavlja zahtjev, stavlja ga u SOAP omotnicu, šalje ga na CisUrl i vraća odgovor
         /// </summary>
-        private XmlDocument PosaljiZahtjev(XmlDocument zahtjev)
+        private XmlDocument PosaljiZahtjev(Func<XmlDocument> sastaviZahtjev)
         {
             OdgovorGreska = null;
             OdgovorGreskaStatus = null;
             try
             {
+                XmlDocument zahtjev = sastaviZahtjev();
                 XmlDocument omotnica = new XmlDocument();
                 XmlElement envelope = omotnica.CreateElement("soapenv", "Envelope", SoapNamespace);
                 omotnica.AppendChild(envelope)
