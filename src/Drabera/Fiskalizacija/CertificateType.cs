@@ -95,7 +95,7 @@ namespace Drabera.Fiskalizacija
             set
             {
                 _CertificateFinaDemoCA2014 = value;
-                NotifyPropertyChanged("FinaDemoCA2014");
+                NotifyPropertyChanged("ROOTCerticifates");
             }
         }
         internal X509Certificate2 CertificateFinaRDCCA2015
