@@ -28,7 +28,7 @@ namespace Drabera.Fiskalizacija
             PP = new PoslovniProstorType();
             Adresa = new FiskalizacijaAdresa();
             // New premises default to sequence mode P.
-            OznakaSlijednosti = (char)'P';
+            OznakaSlijednosti = 'P';
         }
 
         /// <summary>
