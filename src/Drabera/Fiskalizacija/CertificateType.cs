@@ -276,7 +276,6 @@ namespace Drabera.Fiskalizacija
                     string[] s = Certificate.Subject.Split(',');
                     if (s.Length > 2)
                     {
-                        string st = s[2].Trim();
                         CerticifcateName = Certificate.FriendlyName;
                         // If the third part is shorter than 11 characters, Substring throws
                         // ArgumentOutOfRangeException, and the exception reaches the caller.
