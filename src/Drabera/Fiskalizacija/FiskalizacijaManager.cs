@@ -42,7 +42,7 @@ namespace Drabera.Fiskalizacija {
         [DllImport("wininet.dll", EntryPoint = "InternetCheckConnection", SetLastError = true)]
         private static extern bool InternetCheckConnection(string lpszUrl, int dwFlags, int dwReserved);
 
-        internal static void GetVrijemeStoperice() {
+        internal static void SetVrijemeStoperice() {
 
             // TotalSeconds is a double formatted with the current culture. For example, 1.25 s
             // gives "Trajanje : 1.25 s", or "1,25" under Croatian culture.
@@ -108,7 +108,7 @@ namespace Drabera.Fiskalizacija {
             } catch (Exception) {
             }
             stopWatch.Stop();
-            FiskalizacijaManager.GetVrijemeStoperice();
+            FiskalizacijaManager.SetVrijemeStoperice();
             stopWatch.Reset();
 
             // These defaults are set first so that yellow, red and unknown all report the server
@@ -238,7 +238,7 @@ namespace Drabera.Fiskalizacija {
             }
 
             stopWatch.Stop();
-            FiskalizacijaManager.GetVrijemeStoperice();
+            FiskalizacijaManager.SetVrijemeStoperice();
             stopWatch.Reset();
 
             return rez;
